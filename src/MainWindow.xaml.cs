@@ -141,7 +141,7 @@ namespace WindowPlace
                 {
                     // Each id is released against this window's handle, the same handle
                     // RegisterHotKey used.
-                    Helper.UnregisterHotKey(helper.Handle, id);
+                    Helper.UnregisterHotKey(helper.EnsureHandle(), id);
                 }
 
                 HotKeyIds.Clear();
@@ -224,8 +224,10 @@ namespace WindowPlace
 
             HotKeyIds.Add(id);
 
+            // EnsureHandle creates the handle when this runs from the constructor, so the hotkeys
+            // belong to the window and not to the thread.
             WindowInteropHelper helper = new WindowInteropHelper(this);
-            Helper.RegisterHotKey(helper.Handle, id, (uint)fsModifiers, (uint)vk);
+            Helper.RegisterHotKey(helper.EnsureHandle(), id, (uint)fsModifiers, (uint)vk);
         }
 
         #endregion hotkeys
@@ -509,6 +511,7 @@ namespace WindowPlace
                 foreach (var pp in PlaceProfiles)
                 {
                     pp.WindowInfos[dex].CaptionFilter = wi.CaptionFilter;
+                    pp.WindowInfos[dex].CaptionFilterType = wi.CaptionFilterType;
                     pp.WindowInfos[dex].AllowStartup = wi.AllowStartup;
                     pp.WindowInfos[dex].StartupArguments = wi.StartupArguments;
                     pp.WindowInfos[dex].IgnorePlacementAndSize = wi.IgnorePlacementAndSize;
@@ -519,7 +522,14 @@ namespace WindowPlace
 
         private void EditWindow_CanExecute(object sender, CanExecuteRoutedEventArgs e)
         {
-            e.CanExecute = true;
+            if (e.Parameter != null && e.Parameter.GetType() == typeof(WindowInfo))
+            {
+                e.CanExecute = true;
+            }
+            else
+            {
+                e.CanExecute = false;
+            }
         }
 
         private void SetToCurrentPosition_Executed(object sender, ExecutedRoutedEventArgs e)
@@ -802,8 +812,14 @@ namespace WindowPlace
 
         private void StartAllWindows_CanExecute(object sender, CanExecuteRoutedEventArgs e)
         {
-            e.CanExecute = true;
-
+            if (e.Parameter != null && e.Parameter.GetType() == typeof(PlaceProfile))
+            {
+                e.CanExecute = true;
+            }
+            else
+            {
+                e.CanExecute = false;
+            }
         }
 
         #endregion MenuBar Click/Command Handlers
@@ -849,6 +865,7 @@ namespace WindowPlace
 
             if (res == MessageBoxResult.Yes)
             {
+                Settings.PlaceProfiles = PlaceProfiles.ToList();
                 WindowPlaceSettings.Save(Settings, SettingsFilename);
             }
 
@@ -863,17 +880,22 @@ namespace WindowPlace
             {
                 try
                 {
+                    // The file becomes the current one only once it has loaded, so a failed load
+                    // keeps the current settings and file.
+                    Settings = WindowPlaceSettings.Load(ofd.FileName);
                     SettingsFilename = ofd.FileName;
                     // PlaceProfiles is replaced, not modified, so OnPlaceProfilesChanged updates
-                    // the empty-state flags. Hotkeys are not registered again here.
-                    Settings = WindowPlaceSettings.Load(SettingsFilename);
+                    // the empty-state flags.
                     PlaceProfiles = new System.Collections.ObjectModel.ObservableCollection<PlaceProfile>(Settings.PlaceProfiles);
+
+                    // The handler formats the loaded combination and registers the hotkeys again
+                    // for the loaded profiles.
+                    Settings.HotKeyCombinationChanged += Settings_HotKeyCombinationChanged;
+                    Settings_HotKeyCombinationChanged(Settings, EventArgs.Empty);
                 }
                 catch (Exception)
                 {
                     MessageBox.Show("Unable to open this Settings file");
-                    // After the message is shown, the exception is rethrown to the caller.
-                    throw;
                 }
             }
         }
@@ -897,6 +919,7 @@ namespace WindowPlace
                 // to it.
                 SettingsFilename = sfd.FileName;
 
+                Settings.PlaceProfiles = PlaceProfiles.ToList();
                 WindowPlaceSettings.Save(Settings, SettingsFilename);
             }
         }

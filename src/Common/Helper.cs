@@ -1,4 +1,9 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
 using System.Runtime.InteropServices;
+using System.Text;
+using System.Windows.Forms;
 
 namespace WindowPlace.Common
 {
@@ -166,5 +171,139 @@ namespace WindowPlace.Common
         /// Skips the caption check, so a match rests on the module path alone.
         /// </summary>
         Anything
+    }
+
+    /// <summary>
+    /// The Win32 calls that find, measure and move the top-level windows, and the hotkey calls.
+    /// </summary>
+    public static class Helper
+    {
+        #region user32
+        private delegate bool EnumWindowsProc(IntPtr hWnd, IntPtr lParam);
+
+        [DllImport("user32.dll")]
+        private static extern bool EnumWindows(EnumWindowsProc lpEnumFunc, IntPtr lParam);
+
+        [DllImport("user32.dll", CharSet = CharSet.Unicode)]
+        private static extern int GetWindowText(IntPtr hWnd, StringBuilder lpString, int nMaxCount);
+
+        [DllImport("user32.dll")]
+        private static extern int GetWindowTextLength(IntPtr hWnd);
+
+        [DllImport("user32.dll")]
+        private static extern bool IsWindowVisible(IntPtr hWnd);
+
+        [DllImport("user32.dll")]
+        private static extern bool GetWindowRect(IntPtr hWnd, out RECT lpRect);
+
+        [DllImport("user32.dll")]
+        private static extern bool MoveWindow(IntPtr hWnd, int X, int Y, int nWidth, int nHeight, bool bRepaint);
+
+        [DllImport("user32.dll")]
+        private static extern uint GetWindowThreadProcessId(IntPtr hWnd, out uint lpdwProcessId);
+
+        [DllImport("user32.dll")]
+        public static extern bool SetForegroundWindow(IntPtr hWnd);
+
+        [DllImport("user32.dll")]
+        public static extern bool RegisterHotKey(IntPtr hWnd, int id, uint fsModifiers, uint vk);
+
+        [DllImport("user32.dll")]
+        public static extern bool UnregisterHotKey(IntPtr hWnd, int id);
+        #endregion
+
+        #region Windows
+        /// <summary>
+        /// Every top-level window. The callers keep the useful and visible ones themselves.
+        /// </summary>
+        public static List<WindowInfo> GetWindowInfos()
+        {
+            var windowInfos = new List<WindowInfo>();
+            // Each process's path is read once, however many windows it has.
+            var moduleFullFilenames = new Dictionary<uint, string>();
+
+            EnumWindows((hWnd, lParam) =>
+            {
+                uint processId;
+                GetWindowThreadProcessId(hWnd, out processId);
+                if (!moduleFullFilenames.ContainsKey(processId))
+                    moduleFullFilenames[processId] = GetModuleFullFilename(processId);
+
+                var caption = new StringBuilder(GetWindowTextLength(hWnd) + 1);
+                GetWindowText(hWnd, caption, caption.Capacity);
+
+                windowInfos.Add(new WindowInfo()
+                {
+                    hWnd = hWnd,
+                    Caption = caption.ToString(),
+                    IsVisible = IsWindowVisible(hWnd),
+                    CurrentRectangle = GetWindowRectangle(hWnd),
+                    ModuleFullFilename = moduleFullFilenames[processId]
+                });
+                return true;
+            }, IntPtr.Zero);
+
+            return windowInfos;
+        }
+
+        /// <summary>
+        /// The path of the process's main module, or string.Empty where the process cannot be
+        /// read (it is elevated, of another bitness, or gone).
+        /// </summary>
+        private static string GetModuleFullFilename(uint processId)
+        {
+            try
+            {
+                using (Process process = Process.GetProcessById((int)processId))
+                {
+                    return process.MainModule.FileName;
+                }
+            }
+            catch (Exception)
+            {
+                return string.Empty;
+            }
+        }
+
+        public static RECT GetWindowRectangle(IntPtr hWnd)
+        {
+            RECT rectangle;
+            GetWindowRect(hWnd, out rectangle);
+            return rectangle;
+        }
+
+        public static void SetWindowRectangle(IntPtr hWnd, RECT Rectangle)
+        {
+            MoveWindow(hWnd, Rectangle.Left, Rectangle.Top, Rectangle.Right - Rectangle.Left, Rectangle.Bottom - Rectangle.Top, true);
+        }
+        #endregion
+
+        #region Keys
+        public static int HiWord(int Number)
+        {
+            return (Number >> 16) & 0xFFFF;
+        }
+
+        public static int LoWord(int Number)
+        {
+            return Number & 0xFFFF;
+        }
+
+        /// <summary>
+        /// A profile number 1..9 to its digit key: 3 gives Keys.D3.
+        /// </summary>
+        public static Keys IntegerToKey(int Number)
+        {
+            return Keys.D0 + Number;
+        }
+
+        /// <summary>
+        /// A digit key's virtual key code back to its number: Keys.D3 (0x33) gives 3.
+        /// </summary>
+        public static int NumericKeyToInteger(int VirtualKey)
+        {
+            return VirtualKey - (int)Keys.D0;
+        }
+        #endregion
     }
 }
