@@ -69,7 +69,7 @@ namespace WindowPlace
             Settings.Version = System.Reflection.Assembly.GetExecutingAssembly().GetName().Version;
 
             // The profiles are copied into an ObservableCollection for binding.
-            // Settings.PlaceProfiles is not updated again until Window_Closing.
+            // Settings.PlaceProfiles is not updated again until the settings are saved.
             PlaceProfiles = new System.Collections.ObjectModel.ObservableCollection<PlaceProfile>(Settings.PlaceProfiles);
 
             this.DataContext = this;
