@@ -592,8 +592,8 @@ namespace WindowPlace
             if (e.NewValue != null)
             {
                 PlaceProfile pp = (PlaceProfile)e.NewValue;
-                // Windows are matched only for a valid profile. An invalid profile raises a
-                // notification, but PlaceWindows still runs using the earlier match results.
+                // Windows are matched and placed only for a valid profile. An invalid profile
+                // raises a warning instead, and no window is moved by an earlier match.
                 if (pp.IsValid)
                 {
                     IEnumerable<WindowInfo> allWindows = Helper.GetWindowInfos().Where(a => a.IsUseful && a.IsVisible);
@@ -607,10 +607,10 @@ namespace WindowPlace
                 {
                     ((MainWindow)o).notifier.Info = new PlaceProfileNotificationInfo("The PlaceProfile is not Valid. Perhaps a FilterCaption is not set on a WindowInfo", pp);
                     ((MainWindow)o).notifier.Notify();
+                    return;
                 }
 
-                // The windows are moved to the profile's saved rectangles. The success
-                // notification follows even after the invalid-profile warning.
+                // The windows are moved to the profile's saved rectangles.
                 pp.PlaceWindows();
 
                 ((MainWindow)o).notifier.Info = new PlaceProfileNotificationInfo("Profile Changed Ok", pp);

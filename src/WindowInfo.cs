@@ -324,6 +324,9 @@ namespace WindowPlace
                 // order Height would be 110-50=60, leaving Bottom at 110.
                 CurrentRectangle_.Bottom = value + Height;
                 CurrentRectangle_.Top = value;
+                RaisePropertyChanged("CurrentRectangle");
+                RaisePropertyChanged("Top");
+                RaisePropertyChanged("LocationString");
             }
         }
         public int Left 
@@ -337,6 +340,9 @@ namespace WindowPlace
                 // Right before Left for the same reason as Top, so Width is kept.
                 CurrentRectangle_.Right = value + Width;
                 CurrentRectangle_.Left = value;
+                RaisePropertyChanged("CurrentRectangle");
+                RaisePropertyChanged("Left");
+                RaisePropertyChanged("LocationString");
             }
         }
         public int Width
