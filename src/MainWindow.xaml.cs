@@ -112,17 +112,16 @@ namespace WindowPlace
             // because handled is never set.
             if (msg.message == WM_HOTKEY)
             {
-                var id = msg.lParam.ToInt32();
+                var lParam = msg.lParam.ToInt32();
 
                 // The profile number comes from the high word of lParam, not the low word.
                 // HotKeyIds holds random ids, so the id cannot identify the profile.
-                int modifier = Helper.HiWord(id);
-                int key = Helper.LoWord(id);
+                int key = Helper.HiWord(lParam);
 
                 var oldPp = SelectedPlaceProfile;
                 // Hotkeys are numbered from 1 in RegisterHotKeys, so 1 is subtracted. For example,
                 // modifier+3 selects PlaceProfiles[2]. A result outside the collection throws.
-                SelectedPlaceProfile = PlaceProfiles[Helper.NumericKeyToInteger(modifier) - 1];
+                SelectedPlaceProfile = PlaceProfiles[Helper.NumericKeyToInteger(key) - 1];
 
                 // Assigning the profile that is already selected does not raise OnProfileChanged,
                 // because WPF skips equal values. Refresh forces the windows to be placed again.

@@ -284,11 +284,6 @@ namespace WindowPlace.Common
             return (Number >> 16) & 0xFFFF;
         }
 
-        public static int LoWord(int Number)
-        {
-            return Number & 0xFFFF;
-        }
-
         /// <summary>
         /// A profile number 1..9 to its digit key: 3 gives Keys.D3.
         /// </summary>
