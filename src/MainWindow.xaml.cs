@@ -709,7 +709,7 @@ namespace WindowPlace
             // Setting the property alone does nothing when the value is unchanged, so the change
             // callback is invoked directly. This means windows can be placed twice when the value
             // did change.
-            OnProfileChanged(this, new DependencyPropertyChangedEventArgs(SelectedPlaceProfileProperty, oldPP, (PlaceProfile)e.Parameter));
+            OnProfileChanged(this, new DependencyPropertyChangedEventArgs(SelectedPlaceProfileProperty, oldPP, e.Parameter));
         }
 
         private void RefreshProfile_CanExecute(object sender, CanExecuteRoutedEventArgs e)
