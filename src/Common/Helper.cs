@@ -7,7 +7,7 @@ using System.Windows.Forms;
 
 namespace WindowPlace.Common
 {
-    #region Strucut
+    #region Structures
     //STRUCTURES
     [StructLayout(LayoutKind.Sequential)]
     public struct RECT
@@ -51,7 +51,7 @@ namespace WindowPlace.Common
         ShowMaximized = 3,
         /// <summary>
         /// Displays a window in its most recent size and position. This value 
-        /// is similar to the ShowNormal01, except the window is not activated.
+        /// is similar to Normal, except the window is not activated.
         /// </summary>
         ShowNoActivate = 4,
         /// <summary>
@@ -65,12 +65,12 @@ namespace WindowPlace.Common
         Minimize = 6,
         /// <summary>
         /// Displays the window as a minimized window. This value is similar to
-        /// the ShowMinimized2, except the window is not activated.
+        /// ShowMinimized, except the window is not activated.
         /// </summary>
         ShowMinNoActive = 7,
         /// <summary>
         /// Displays the window in its current size and position. This value is 
-        /// similar to the Show5, except the window is not activated.
+        /// similar to Show, except the window is not activated.
         /// </summary>
         ShowNA = 8,
         /// <summary>
